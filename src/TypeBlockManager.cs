@@ -74,10 +74,6 @@ public class TypeBlockManager : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Handlers are added on every call and never removed by StopTakingTypeInput, so calling this
-    /// twice makes each key press count twice.
-    /// </summary>
     public void StartTakingTypeInput()
     {
         mainInputSystem.PlayerInput.TypeLetter.Enable();
@@ -94,8 +90,14 @@ public class TypeBlockManager : MonoBehaviour
     public void StopTakingTypeInput()
     {
         mainInputSystem.PlayerInput.TypeLetter.Disable();
+        mainInputSystem.PlayerInput.TypeLetter.performed -= TypeLetterInput;
+
         mainInputSystem.PlayerInput.Shift.Disable();
+        mainInputSystem.PlayerInput.Shift.performed -= ShiftOn;
+        mainInputSystem.PlayerInput.Shift.canceled -= ShiftOff;
+
         mainInputSystem.PlayerInput.Caps.Disable();
+        mainInputSystem.PlayerInput.Caps.performed -= CapsToggle;
     }
 
     private void TypeLetterInput(UnityEngine.InputSystem.InputAction.CallbackContext context)

@@ -171,6 +171,11 @@ public class GameTests
         Assert.Equal("Hello, World.", Shown(Blocks().Single()));
         Assert.True(RunUntil(() => !robot.moveToEnd, 2));
         Assert.InRange(robot.robot.transform.position.y, 2.5, 3);
+
+        // One key press adds one letter in the new round.
+        Program.Type("H");
+        Assert.Equal("Hello, World.", Shown(Blocks().Single()));
+        Assert.Equal(1, GameManager.instance.GetCurrentScore());
     }
 
     [Fact]
