@@ -79,8 +79,7 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return Engine.scene.Where(go => !go.destroyed).SelectMany(go => go.components).OfType<T>()
-                .Where(o => !o.destroyed).ToArray();
+            return Engine.scene.SelectMany(go => go.components).OfType<T>().ToArray();
         }
     }
 
@@ -108,7 +107,7 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
-            return components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
+            return components.OfType<T>().FirstOrDefault();
         }
 
         public void SetActive(bool value)
@@ -220,8 +219,9 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One frame: Start for the scripts that have not started, Update for all live ones on
-        /// active objects, the engine's components, then the objects destroyed in the frame go.
+        /// One frame: Start for the scripts that have not started, Update for all on active
+        /// objects, the engine's components, then the objects destroyed in the frame go. Nothing
+        /// is destroyed before the frame's end, and destroyed objects leave the scene.
         /// </summary>
         public static void RunFrame(float deltaTime)
         {
@@ -229,7 +229,7 @@ namespace UnityEngine
             List<Component> live = scene.Where(go => go.activeSelf).SelectMany(go => go.components).ToList();
             foreach (MonoBehaviour script in live.OfType<MonoBehaviour>())
             {
-                if (!script.destroyed && !script.started)
+                if (!script.started)
                 {
                     script.started = true;
                     script.SendMessage("Start");
@@ -237,14 +237,11 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour script in live.OfType<MonoBehaviour>())
             {
-                if (!script.destroyed)
-                {
-                    script.SendMessage("Update");
-                }
+                script.SendMessage("Update");
             }
             foreach (Component component in live)
             {
-                if (!component.destroyed && component.gameObject.activeSelf)
+                if (component.gameObject.activeSelf)
                 {
                     component.EngineUpdate();
                 }
