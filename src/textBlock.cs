@@ -26,7 +26,7 @@ public class textBlock
     /// </summary>
     public bool charInput(char c)
     {
-        inputText += (c).ToString();
+        inputText += c.ToString();
         // The caller must stop calling after true is returned. The index stops at the last
         // character, so any further input would compare against that same position.
         if (text[currentCharacterIndex] != inputText[currentCharacterIndex])
@@ -41,18 +41,16 @@ public class textBlock
 
         if (currentCharacterIndex < text.Length - 1)
         {
-            bool redraw = false;
             currentCharacterIndex++;
-            return redraw;
+            return false;
         }
         else
         {
-            bool redraw = true;
             if (text == inputText)
             {
                 GameManager.instance.AddToCurrentScore(5);
             }
-            return redraw;
+            return true;
         }
     }
 
